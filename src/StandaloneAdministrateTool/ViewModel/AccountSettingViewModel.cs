@@ -3,6 +3,7 @@ using Misaria.Norterel.Standalone.Common.ActiveDirectory;
 using Misaria.Norterel.Standalone.Common.Define;
 using Misaria.Norterel.Standalone.Common.Key;
 using Misaria.Norterel.Standalone.Common.Key.Data;
+using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

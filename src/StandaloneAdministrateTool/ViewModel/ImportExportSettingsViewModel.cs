@@ -1,6 +1,5 @@
 using log4net;
 using Microsoft.Win32;
-using Prism.Commands;
 using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
@@ -14,26 +13,14 @@ using System.Xml.Serialization;
 using System.IO;
 using System.Linq.Expressions;
 
-using Misaria.Norterel.Standalone.Administrate.ActiveDirectory;
 using Misaria.Norterel.Standalone.Administrate.Dialog;
-using Misaria.Norterel.Standalone.Administrate.Dto;
-using Misaria.Norterel.Standalone.Administrate.ExternalCmd;
-using Misaria.Norterel.Standalone.Administrate.Model;
-using Misaria.Norterel.Standalone.Administrate.Resources;
-using Misaria.Norterel.Standalone.Administrate.Property;
 using Misaria.Norterel.Standalone.Administrate.View;
-using Misaria.Norterel.Standalone.Administrate.View.Common;
-using Misaria.Norterel.Standalone.Administrate.View.Pages;
 using Misaria.Norterel.Standalone.Administrate.ViewModel;
-using Misaria.Norterel.Standalone.Administrate.Command;
 
 using Misaria.Norterel.Standalone.Common.ActiveDirectory;
 using Misaria.Norterel.Standalone.Common.Define;
-using Misaria.Norterel.Standalone.Common.ExternalCmd;
 using Misaria.Norterel.Standalone.Common.Key;
 using Misaria.Norterel.Standalone.Common.Key.Data;
-using Misaria.Norterel.Standalone.Common.Log;
-using Misaria.Norterel.Standalone.Common.Log.Data;
 using Misaria.Norterel.Standalone.Common.Util;
 
 namespace Misaria.Norterel.Standalone.Administrate.ViewModel
@@ -298,7 +285,7 @@ namespace Misaria.Norterel.Standalone.Administrate.ViewModel
                     return;
                 }
 
-                if (MainWindow.MainWindowHandle.ApplicationMode == ApplicationModes.NormalMode) // 通常モードだったらチェック
+                if (MainWindow.MainWindowHandle.ApplicationMode == ApplicationMode.ActiveDirectory) // 通常モードだったらチェック
                 {
                     // 現在設定
                     List<string> targetAccounts = new List<string>();

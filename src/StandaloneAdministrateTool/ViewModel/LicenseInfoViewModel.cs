@@ -2,6 +2,7 @@ using Misaria.Norterel.Standalone.Common;
 using Misaria.Norterel.Standalone.Common.Define;
 using Misaria.Norterel.Standalone.Common.Key.Data;
 using Misaria.Norterel.Standalone.Common.Util;
+using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,5 +1,6 @@
 using Misaria.Norterel.Standalone.Common.Define;
 using Misaria.Norterel.Standalone.Common.Key.Data;
+using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
