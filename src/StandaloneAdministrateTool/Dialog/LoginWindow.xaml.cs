@@ -34,7 +34,7 @@ namespace Misaria.Norterel.Standalone.Administrate.Dialog
             var license = StandaloneLicenseDefine.Instance;
             var setting = StandaloneSettingDefine.Instance;
 
-            bool licensed = prefix != null && license != null && license.KeyList.Exists(x => x.Prefix == prefix);
+            bool licensed = prefix != null && license.KeyList.Exists(x => x.Prefix == prefix);
             bool allowed = !setting.SettingToolLimit || setting.SettingToolAllowPrefixList.Contains(prefix);
             if (!licensed || !allowed)
             {

@@ -25,7 +25,7 @@ namespace Misaria.Norterel.Standalone.Common.ActiveDirectory
 
                 for (int i = 0; i < names.Length; i++)
                 {
-                    if (names[i] == null || !names[i].Contains(@"\"))
+                    if (!names[i].Contains(@"\"))
                     {
                         continue;
                     }

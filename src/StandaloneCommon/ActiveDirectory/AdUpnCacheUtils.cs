@@ -25,7 +25,7 @@ namespace Misaria.Norterel.Standalone.Common.ActiveDirectory
         /// <param name="accounts">アカウントのリスト</param>
         public static void CreateUpnCache(List<string> accounts)
         {
-            var domainAccounts = accounts.Where(x => x != null && x.Contains(@"\")).Distinct().ToArray();
+            var domainAccounts = accounts.Where(x => x.Contains(@"\")).Distinct().ToArray();
             string[] upns;
             using (var converter = new AccountNameConverter())
             {

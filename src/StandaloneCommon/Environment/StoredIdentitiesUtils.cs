@@ -61,7 +61,7 @@ namespace Misaria.Norterel.Standalone.Common.Environment
                         {
                             using (var identity = identityCache.OpenSubKey(identitySid))
                             {
-                                var userName = identity?.GetValue("UserName") as string;
+                                var userName = identity.GetValue("UserName") as string;
                                 if (userName != null)
                                 {
                                     action(userName, identity.GetValue("SAMName") as string);
