@@ -319,7 +319,7 @@ namespace Misaria.Norterel.Standalone.Administrate
             {
                 // ログイン中のユーザ情報取得
                 var logonUser = EnvironmentUtils.GetLogonUser();
-                string logonUserName = logonUser.DownLebel;
+                string logonUserName = logonUser.DownLevel;
 
                 return ActiveDirectoryUtils.IsDomainJoinedComputer && logonUserName.Contains(@"\");
             }
@@ -331,7 +331,7 @@ namespace Misaria.Norterel.Standalone.Administrate
         {
             // ログイン中のユーザ情報取得
             var logonUser = EnvironmentUtils.GetLogonUser();
-            string logonUserName = logonUser.DownLebel;
+            string logonUserName = logonUser.DownLevel;
 
             // ドメインログインかどうか？
             if (ActiveDirectoryUtils.IsDomainJoinedComputer && logonUserName.Contains(@"\"))
@@ -371,7 +371,7 @@ namespace Misaria.Norterel.Standalone.Administrate
                 var setting = StandaloneSettingDefine.Instance;
 
                 // ログイン中のユーザ情報取得（ドメイン\ログインアカウント）
-                var logonUserName = EnvironmentUtils.GetLogonUser().DownLebel;
+                var logonUserName = EnvironmentUtils.GetLogonUser().DownLevel;
 
                 // Account設定でMSアカウントを有効にしているかどうか
                 string storedUserName = setting.UseMsAccount

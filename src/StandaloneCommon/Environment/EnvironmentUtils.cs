@@ -11,7 +11,7 @@ namespace Misaria.Norterel.Standalone.Common.Environment
             var user = System.Environment.UserName;
             var isLocal = string.Equals(domain, System.Environment.MachineName, System.StringComparison.OrdinalIgnoreCase);
 
-            return new LogonUser { DownLebel = isLocal ? user : domain + @"\" + user };
+            return new LogonUser { DownLevel = isLocal ? user : domain + @"\" + user };
         }
     }
 }

@@ -4,6 +4,6 @@ namespace Misaria.Norterel.Standalone.Common.Environment
     public class LogonUser
     {
         /// <summary>ダウンレベルログオン名（ドメインアカウントは DOMAIN\user、ローカルアカウントは user）</summary>
-        public string DownLebel { get; set; }
+        public string DownLevel { get; set; }
     }
 }
