@@ -194,7 +194,7 @@ namespace Misaria.Norterel.Standalone.Administrate
                 if (!StandaloneServiceController.Running)
                 {
                     // 非同期処理
-                    await System.Threading.Tasks.Task.Run(() =>
+                    await Task.Run(() =>
                     {
                         // サービス稼動判定結果ログ（サービス実行中で停止している場合はサービスを起動する。）
                         logger.Info("Service is not running. Start service.");
@@ -588,20 +588,20 @@ namespace Misaria.Norterel.Standalone.Administrate
         void SetSelected(object o)
         {
             // 最後に選択したボタンは前回選択したボタンであって、MenuButtonクラスならば
-            if (lastSelected != null && lastSelected is MenuButton)
+            if (lastSelected is MenuButton lastButton)
             {
                 // 最後に選択したボタンの選択状態をnullにする。
-                ((MenuButton)lastSelected).Selected = false;
+                lastButton.Selected = false;
             }
 
             // 最後に選択したボタンに現在選択された情報を格納する。
             lastSelected = o;
 
             // 現在選択したボタンがnullではなく、MenuButtonクラスならば
-            if (o != null && o is MenuButton)
+            if (o is MenuButton button)
             {
                 // 最後に選択したボタンに対しHighlightプロパティをtrueに設定する。
-                ((MenuButton)o).Selected = true;
+                button.Selected = true;
             }
         }
 
