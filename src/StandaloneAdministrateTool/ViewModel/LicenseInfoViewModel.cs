@@ -171,7 +171,7 @@ namespace Misaria.Norterel.Standalone.Administrate.ViewModel
 
 			await Task.Run(() => {
 				try {
-					var errorMsg = (string)null;
+					string errorMsg = null;
 
 					var fileFound = false;
 					try {
